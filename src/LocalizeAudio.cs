@@ -8,7 +8,7 @@ public class LocalizeAudio : MonoBehaviour {
 	/// <summary>
 	/// Any system language other than English gets the Russian clip.
 	/// </summary>
-	void Start () {
+	void Awake () {
 		if (Application.systemLanguage.ToString() == "English")
 		{
 			GetComponent<AudioSource>().clip = engSprite;

@@ -23,6 +23,7 @@ public class Manager : MonoBehaviour {
 
 	private bool		isRecording;
 	private AudioClip	ringtone;
+	private string		path;
 	private int			offset;
 	private float[]		d;
 	/// <summary>
@@ -149,7 +150,7 @@ public class Manager : MonoBehaviour {
 		ringtone.SetData(d, 0);
 		string nm = Recorder.instance.currentSong;
 		// Files are named by song plus counter, e.g. pop0, then pop1.
-		SavWav.Save(nm + GetNextId(nm), ringtone);
+		path = SavWav.Save(nm + GetNextId(nm), ringtone);
 		yield return new WaitForSeconds(0.1f);
 		wait.SetActive(false);
 
@@ -157,7 +158,7 @@ public class Manager : MonoBehaviour {
 	}
 
 	public void Share () {
-		ShareBunch.GetInstance().ShareAudio("ringtone.wav");
+		ShareBunch.GetInstance().ShareAudio(path);
 	}
 
 	/// <summary>
