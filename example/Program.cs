@@ -15,16 +15,7 @@ if (args.Length > 0)
 Scene.Load();
 string line;
 while ((line = Console.ReadLine()) != null)
-{
-	try
-	{
-		Scene.Command(line);
-	}
-	catch (Exception e)
-	{
-		Console.WriteLine(e.Message);
-	}
-}
+	Scene.Command(line);
 
 /// <summary>
 /// The one scene, wired as the scripts' fields and look-ups need, and the lines that drive it.
@@ -154,11 +145,9 @@ public static class Scene
 	/// </summary>
 	public static void Click(string target, string method, params object[] args)
 	{
-		GameObject o = GameObject.Find(target);
-		if (o == null)
-			throw new ArgumentException("no active object " + target);
-		MonoBehaviour behaviour = o.components.OfType<MonoBehaviour>().First(b => b.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray()) != null);
-		behaviour.GetType().GetMethod(method, args.Select(a => a.GetType()).ToArray()).Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, args, null);
+		Type[] types = args.Select(a => a.GetType()).ToArray();
+		var call = GameObject.Find(target).components.OfType<MonoBehaviour>().Select(b => (b, m: b.GetType().GetMethod(method, types))).First(c => c.m != null);
+		call.m.Invoke(call.b, BindingFlags.DoNotWrapExceptions, null, args, null);
 		Engine.Frame();
 	}
 

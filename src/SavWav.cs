@@ -52,9 +52,6 @@ public static class SavWav {
 			start++;
 		while (end > start && Math.Abs(data[end - 1]) < min)
 			end--;
-		// Whole frames only, so that the channels stay in order.
-		start -= start % clip.channels;
-		end += (clip.channels - end % clip.channels) % clip.channels;
 
 		float[] kept = new float[end - start];
 		Array.Copy(data, start, kept, 0, kept.Length);

@@ -11,7 +11,7 @@ namespace UnityEngine
 		protected string text;
 		Dictionary<string, object> values = new Dictionary<string, object>();
 
-		public AndroidJavaObject(string className, params object[] args)
+		public AndroidJavaObject(string className)
 		{
 			text = className;
 		}
