@@ -169,6 +169,11 @@ public class Manager : MonoBehaviour {
 		{
 			for (int i = 0; i < data.Length; i++)
 			{
+				if (i + offset >= d.Length)
+				{
+					isRecording = false;
+					break;
+				}
 				d[i + offset] = data[i];
 			}
 			offset += data.Length;

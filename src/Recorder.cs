@@ -64,6 +64,16 @@ public class Recorder : MonoBehaviour {
 
 	public void Cancel () {
 		StopCoroutine("RecorderRoutine");
+		// A recording under way also gets the routine's ending, but not its Recorded and Back.
+		if (Microphone.IsRecording(null))
+		{
+			recordTimer.enabled = false;
+			recBtn.SetActive(true);
+			Microphone.End(null);
+
+			aud.Stop();
+			aud.volume = 1;
+		}
 	}
 
 	IEnumerator RecorderRoutine (AudioSource clip) {

@@ -310,9 +310,7 @@ public class TrailerManager : MonoBehaviour
 	public void MakeTrailer()
 	{
 		PushPage( trailerPlayer[curTheme] );
-		// GameOver runs on every MakeTrailer call, and a second time when ad_cnt is a multiple of
-		// 3, e.g. on the 1st, 4th and 7th call.
-		GetComponent<Admob>().GameOver();
+		// GameOver runs when ad_cnt is a multiple of 3, e.g. on the 1st, 4th and 7th call.
 		if( ad_cnt % 3 == 0 )
 		{
 			GetComponent<Admob>().GameOver();

@@ -395,6 +395,11 @@ namespace UnityEngine
 			return clip == null ? 0 : (int)Math.Min(Math.Round((Engine.time - start) * clip.frequency), clip.samples);
 		}
 
+		public static bool IsRecording(string deviceName)
+		{
+			return clip != null;
+		}
+
 		public static void End(string deviceName)
 		{
 			Fill();

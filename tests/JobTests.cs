@@ -240,6 +240,9 @@ public class JobTests
 		Run("TrailerManager ShowActionRecorders 0\nitem_0_0 Record\nTrailerManager Record\nManager ShowMain\nwait 3.1");
 		Assert.True(Find("main").activeSelf);
 		Assert.Null(Get<AudioSource>("yourName").clip);
+		Assert.Equal(0, Microphone.GetPosition(null));
+		Assert.Equal(1, Get<AudioSource>("Recorder").volume);
+		Assert.True(Find("recBtn").activeSelf);
 	}
 
 	[Fact]
@@ -254,6 +257,8 @@ public class JobTests
 	[Fact]
 	public void R4_DoneCapturesTheMixForTheSongsLength()
 	{
+		// A sample past whole frames: the capture hears one buffer more than the mix holds.
+		Get<Manager>("Manager").clips[0] = AudioClip.Create("pop", 44100 * 3 + 1, 2, 44100, false);
 		Run("Manager ShowSongs\nManager PickSong 0\nManager Record");
 		Assert.False(Get<Button>("recordButton").interactable);
 		Run("Manager Done");
