@@ -31,35 +31,34 @@ public class Recorder : MonoBehaviour {
 		float delay = 0.03f;
 	
 		
-		int posistion = Microphone.GetPosition(null);
+		int position = Microphone.GetPosition(null);
 		// Integer division: playback starts only once the mic position reaches 44100 samples, then
 		// runs 1323 samples, 0.03 s, behind it.
-		if  (((posistion / samplerate) > delay) && !aud.isPlaying)
+		if  (((position / samplerate) > delay) && !aud.isPlaying)
 		{
-			aud.timeSamples = (int)(posistion - delay * samplerate);
+			aud.timeSamples = (int)(position - delay * samplerate);
 			aud.Play();
 		}
 
 		aud.GetSpectrumData(samples, 0, FFTWindow.Blackman);
 		for (int i = 0; i < 32; i++)
 		{
-			Vector3 ttt = eq[i].transform.localScale;
 			// Averages bins i and i+1 on a log scale; an average of 0.2 gives about 3.22. Needs 32
 			// eq entries.
 			float targetScale = 0.1f + 3.0f * Mathf.Log10(1 + 50.0f * (samples[i] + samples[i + 1]) / 2.0f);
 			// Moves halfway from the current height, smoothing the bars across frames.
-			targetScale = (targetScale + ttt.y) / 2.0f;
+			targetScale = (targetScale + eq[i].transform.localScale.y) / 2.0f;
 			eq[i].transform.localScale = new Vector3(1.0f, targetScale);
 		}
 	}
 
-	public void Record (AudioSource clip, ItemPlayback.ItemType _what) {
+	public void Record (AudioSource source, ItemPlayback.ItemType _what) {
 		aud.Play();
 		timer = length;
 		what = _what;
-		recordSlider.maxValue = (float)length;
+		recordSlider.maxValue = length;
 		// Started by name so that Cancel can stop it by the same name.
-		StartCoroutine("RecorderRoutine", clip);
+		StartCoroutine("RecorderRoutine", source);
 	}
 
 	public void Cancel () {
@@ -76,7 +75,7 @@ public class Recorder : MonoBehaviour {
 		}
 	}
 
-	IEnumerator RecorderRoutine (AudioSource clip) {
+	IEnumerator RecorderRoutine (AudioSource source) {
 		aud.volume = 0;
 		aud.clip = Microphone.Start(null, false, length, samplerate);
 		recordTimer.enabled = true;
@@ -84,7 +83,7 @@ public class Recorder : MonoBehaviour {
 		// Waits length seconds, here 3, while the label counts down from 0:03 to 0:00.
 		for (int i = 0; i <= length; i++)
 		{
-			recordSlider.value = (float)i;
+			recordSlider.value = i;
 			recordTimer.text = "0:" + (length - i).ToString("00");
 			
 			if (i < length)
@@ -97,7 +96,7 @@ public class Recorder : MonoBehaviour {
 		aud.Stop();
 		aud.volume = 1;
 
-		clip.clip = SavWav.TrimSilence(aud.clip, 0.05f);
+		source.clip = SavWav.TrimSilence(aud.clip, 0.05f);
 		GameObject.FindObjectOfType<TrailerManager>().Recorded(what);
 		GameObject.FindObjectOfType<TrailerManager>().Back();
 	}
