@@ -25,7 +25,7 @@ public class Manager : MonoBehaviour {
 	private AudioClip	ringtone;
 	private string		path;
 	private int			offset;
-	private float[]		d;
+	private float[]		captured;
 	/// <summary>
 	/// One rotation sign per logo bar, +1 or -1, chosen once in Start.
 	/// </summary>
@@ -67,10 +67,10 @@ public class Manager : MonoBehaviour {
 	private int GetNextId (string key) {
 		// The first id for a key is 0, the default -1 plus one; saving at once keeps the counter
 		// across restarts.
-		int num = PlayerPrefs.GetInt(key, -1) + 1;
-		PlayerPrefs.SetInt(key, num);
+		int id = PlayerPrefs.GetInt(key, -1) + 1;
+		PlayerPrefs.SetInt(key, id);
 		PlayerPrefs.Save();
-		return num;
+		return id;
 	}
 
 	public void ShowMain () {
@@ -97,17 +97,17 @@ public class Manager : MonoBehaviour {
 		record.SetActive(true);
 
 		// Ids 0 to 3 name the song, and the same id indexes clips.
-		string st = string.Empty;
+		string song = string.Empty;
 		if (songId == 0)
-			st = "pop";
+			song = "pop";
 		if (songId == 1)
-			st = "electro";
+			song = "electro";
 		if (songId == 2)
-			st = "dubstep";
+			song = "dubstep";
 		if (songId == 3)
-			st = "hipHop";
+			song = "hipHop";
 
-		Recorder.instance.currentSong = st;
+		Recorder.instance.currentSong = song;
 		track.clip = clips[songId];
 	}
 
@@ -126,7 +126,7 @@ public class Manager : MonoBehaviour {
 	}
 
 	IEnumerator RecordResult () {
-		d = new float[track.clip.samples * track.clip.channels];
+		captured = new float[track.clip.samples * track.clip.channels];
 		offset = 0;
 		ringtone = AudioClip.Create("ringtone", track.clip.samples * track.clip.channels, track.clip.channels, 44100, false);
 		isRecording = true;
@@ -147,10 +147,10 @@ public class Manager : MonoBehaviour {
 		// A short wait lets the wait panel draw before SetData and the file write hold the main
 		// thread.
 		yield return new WaitForSeconds(0.1f);
-		ringtone.SetData(d, 0);
-		string nm = Recorder.instance.currentSong;
+		ringtone.SetData(captured, 0);
+		string song = Recorder.instance.currentSong;
 		// Files are named by song plus counter, e.g. pop0, then pop1.
-		path = SavWav.Save(nm + GetNextId(nm), ringtone);
+		path = SavWav.Save(song + GetNextId(song), ringtone);
 		yield return new WaitForSeconds(0.1f);
 		wait.SetActive(false);
 
@@ -169,12 +169,12 @@ public class Manager : MonoBehaviour {
 		{
 			for (int i = 0; i < data.Length; i++)
 			{
-				if (i + offset >= d.Length)
+				if (i + offset >= captured.Length)
 				{
 					isRecording = false;
 					break;
 				}
-				d[i + offset] = data[i];
+				captured[i + offset] = data[i];
 			}
 			offset += data.Length;
 		}

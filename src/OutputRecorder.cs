@@ -18,7 +18,7 @@ public class OutputRecorder : MonoBehaviour {
 	private bool		isRecording;
 	private AudioClip	ringtone;
 	private int			offset;
-	private float[]		d;
+	private float[]		captured;
 
 	void OnEnable () {
 		playBtn.SetActive(true);
@@ -52,7 +52,7 @@ public class OutputRecorder : MonoBehaviour {
 		if (withRecord)
 		{
 			// Twice the track length in floats; the filter ends capture once this fills.
-			d = new float[track.clip.samples * track.clip.channels * 2];
+			captured = new float[track.clip.samples * track.clip.channels * 2];
 		}
 		offset = 0;
 		if (withRecord)
@@ -76,7 +76,7 @@ public class OutputRecorder : MonoBehaviour {
 		isRecording = false;
 		if (withRecord)
 		{
-			ringtone.SetData(d, 0);
+			ringtone.SetData(captured, 0);
 			// Integer Random.Range excludes its upper bound, so names run from test1 to test99998.
 			path = SavWav.Save("test" + Random.Range(1, 99999) + ".wav", ringtone);
 		}
@@ -94,12 +94,12 @@ public class OutputRecorder : MonoBehaviour {
 		{
 			for (int i = 0; i < data.Length; i++)
 			{
-				if (i + offset >= d.Length)
+				if (i + offset >= captured.Length)
 				{
 					isRecording = false;
 					break;
 				}
-				d[i + offset] = data[i];
+				captured[i + offset] = data[i];
 			}
 			offset += data.Length;
 		}
