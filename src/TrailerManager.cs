@@ -37,7 +37,7 @@ public class TrailerManager : MonoBehaviour
 
 	public int curTheme = -1;
 
-	bool[] recodred = null; 
+	bool[] recorded = null; 
 	/// <summary>
 	/// dim[t] counts the play buttons found for theme t, so it is how many clips that theme needs.
 	/// </summary>
@@ -87,7 +87,7 @@ public class TrailerManager : MonoBehaviour
 
 	void Init(){
 		// One flag per recorder column, shared by every theme; Init clears all of them.
-		recodred = new bool[playButtons.GetLength (1)];
+		recorded = new bool[playButtons.GetLength (1)];
 
 		for (int i = 0; i < playButtons.GetLength(0); i++) 
 		{
@@ -97,7 +97,7 @@ public class TrailerManager : MonoBehaviour
 				{
 					playButtons[i,j].SetActive(false);
 				}
-				recodred[j] = false;
+				recorded[j] = false;
 			}
 		}
 	}
@@ -138,7 +138,7 @@ public class TrailerManager : MonoBehaviour
 		{
 			if( playButtons [curTheme,i] != null )
 			{
-				if (recodred [i]) 
+				if (recorded [i]) 
 				{
 					playButtons [curTheme, i].SetActive (true);
 				} 
@@ -166,8 +166,8 @@ public class TrailerManager : MonoBehaviour
 	{
 		for (int i = 0; i < dim[curTheme]; i++)
 		{
-			Debug.Log ("recodred[" + i + "] = " + recodred [i]);
-			if (!recodred [i])
+			Debug.Log ("recorded[" + i + "] = " + recorded [i]);
+			if (!recorded [i])
 				return false;
 		}
 		return true;
@@ -208,7 +208,7 @@ public class TrailerManager : MonoBehaviour
 		// A clip of a type the current theme has no button for is not marked as recorded.
 		if (playButtons [curTheme, i] != null) {
 			playButtons [curTheme, i].SetActive (true);
-			recodred [i] = true;
+			recorded [i] = true;
 
 			if (getAllRec ()) {
 				makeButton [curTheme].SetActive (true);
