@@ -4,7 +4,7 @@ public class Namer : MonoBehaviour {
 
 	public TextMesh nameLabel;
 
-	private string	name;
+	private string	shownName;
 	private Manager manager;
 
 	/// <summary>
@@ -12,15 +12,15 @@ public class Namer : MonoBehaviour {
 	/// </summary>
 	void Start () {
 		manager = FindObjectOfType<Manager>();
-		name = manager.name;
-		nameLabel.text = name;
+		shownName = manager.name;
+		nameLabel.text = shownName;
 	}
 	
 	void Update () {
-		if (name != manager.name)
+		if (shownName != manager.name)
 		{
-			name = manager.name;
-			nameLabel.text = name;
+			shownName = manager.name;
+			nameLabel.text = shownName;
 		}
 	}
 }
